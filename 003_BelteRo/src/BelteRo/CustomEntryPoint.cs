@@ -1,0 +1,19 @@
+using System;
+using System.Windows;
+
+namespace BelteRo
+{
+    public class CustomEntryPoint : Application
+    {
+        public static string[] mArgs { get; set; }
+
+        [STAThread]
+        public static int Main(string[] args)
+        {
+            var tApp = new MainApplication();
+            tApp.Run();
+
+            return 0;
+        }
+    }
+}

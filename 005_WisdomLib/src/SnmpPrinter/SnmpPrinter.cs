@@ -1,0 +1,18 @@
+namespace SnmpPrinter
+{
+    class SnmpPrinter
+    {
+        static void Main(string[] args)
+        {
+            S_SNMP lsnmp = new S_SNMP("10.17.1.186");
+
+            	//sysNameOid = 1.3.6.1.2.1.1.5.0
+            if (lsnmp.CallSnmpOid(lsnmp.SysnameOid))
+            {
+                string tmpSysName = lsnmp.GetSNMPValue;
+            }
+
+        }
+    }
+    
+}
