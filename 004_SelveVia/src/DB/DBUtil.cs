@@ -120,7 +120,7 @@ namespace SelveVia.DB
 
             foreach (var item in column_name)
             {
-                query += string.Format("[{0}]=@{0},", item);
+                query += string.Format("{0}=@{0},", item);
             }
             query = query.Substring(0, query.Length - 1);
             if (wherecol.Length > 0)
@@ -136,7 +136,7 @@ namespace SelveVia.DB
 
             foreach (var item in column_name)
             {
-                query += string.Format("[{0}]=@{0},", item);
+                query += string.Format("{0}=@{0},", item);
             }
             query = query.Substring(0, query.Length - 1);
 

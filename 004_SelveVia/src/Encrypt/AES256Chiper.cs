@@ -249,7 +249,12 @@ namespace SelveVia.Encrypt
 
             byte[] PlainText = new byte[InputByte.Length];
 
-            int decryptCount = cryptoStream.Read(PlainText, 0, PlainText.Length);
+            int decryptCount = 0;
+            int readCount;
+            while ((readCount = cryptoStream.Read(PlainText, decryptCount, PlainText.Length - decryptCount)) > 0)
+            {
+                decryptCount += readCount;
+            }
 
             memoryStream.Close();
             cryptoStream.Close();
@@ -314,7 +319,12 @@ namespace SelveVia.Encrypt
 
             byte[] PlainText = new byte[InputByte.Length];
 
-            int decryptCount = cryptoStream.Read(PlainText, 0, PlainText.Length);
+            int decryptCount = 0;
+            int readCount;
+            while ((readCount = cryptoStream.Read(PlainText, decryptCount, PlainText.Length - decryptCount)) > 0)
+            {
+                decryptCount += readCount;
+            }
 
             memoryStream.Close();
             cryptoStream.Close();
