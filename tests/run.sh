@@ -1,0 +1,20 @@
+#!/usr/bin/env bash
+# Installs and starts what the tests need (PostgreSQL), then builds the solution and runs all tests.
+# Run as root on Debian from anywhere in the checkout.
+set -euo pipefail
+cd "$(dirname "$0")/.."
+
+if ! command -v pg_ctlcluster >/dev/null; then
+    apt-get update -qq
+    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq postgresql >/dev/null
+fi
+
+# PostgreSQL: the cluster Debian made, with the role and database the tests use
+pgversion=$(ls /usr/lib/postgresql | sort -n | tail -1)
+pg_ctlcluster "$pgversion" main status >/dev/null || pg_ctlcluster "$pgversion" main start
+su postgres -c "psql -qtAc \"SELECT 1 FROM pg_roles WHERE rolname='selvevia'\"" | grep -q 1 \
+    || su postgres -c "psql -qc \"CREATE ROLE selvevia LOGIN PASSWORD 'selvevia'\""
+su postgres -c "psql -qtAc \"SELECT 1 FROM pg_database WHERE datname='selvevia'\"" | grep -q 1 \
+    || su postgres -c "createdb -O selvevia selvevia"
+
+dotnet test SystemsAndNetworking.slnx
