@@ -5,6 +5,7 @@ using System.Text;
 using System.Data.SQLite;
 
 using SnmpPrinter;
+using SelveVia.TCP;
 
 namespace WisdomLib
 {
