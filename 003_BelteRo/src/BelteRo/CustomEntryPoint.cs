@@ -10,7 +10,8 @@ namespace BelteRo
         [STAThread]
         public static int Main(string[] args)
         {
-            var tApp = new MainApplication();
+            var tApp = new App();
+            tApp.InitializeComponent();
             tApp.Run();
 
             return 0;
