@@ -1,6 +1,5 @@
 using Newtonsoft.Json.Linq;
 using SelveVia.Common;
-using SelveVia.Controls;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -30,7 +29,7 @@ namespace MyScanForDesktop
                     try
                     {
                         npcs.Connect(1000);
-                        JObject jobj = JObject.FromObject(new { WindowsMessage = "Activate" });
+                        JObject jobj = JObject.FromObject(new { MessageType = "WindowsMessage", PipeMessage = "Activate" });
                         String strJson = jobj.ToString();
                         byte[] buffer = Encoding.UTF8.GetBytes(strJson);
                         npcs.Write(buffer, 0, buffer.Length);

@@ -1,8 +1,7 @@
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using MahApps.Metro.Controls;
 using Microsoft.Win32;
 using MyScanForDesktop.HamburgerViews;
-using MyScanForDesktop.HamburgerViews.SettingsView;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SelveVia.Common;

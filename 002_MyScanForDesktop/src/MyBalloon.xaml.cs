@@ -1,4 +1,4 @@
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using System;
 using System.Windows;
 using System.Diagnostics;
@@ -65,7 +65,7 @@ namespace MyScanForDesktop
         {
             if (this.isClosing) return;
             TaskbarIcon tb = TaskbarIcon.GetParentTaskbarIcon(this);
-            tb.ResetBalloonCloseTimer(3000);
+            tb.ResetBalloonCloseTimer();
         }
 
         private void grid_MouseLeave(object sender, MouseEventArgs e)
