@@ -22,4 +22,5 @@ pkill -x snmpd && sleep 1 || true
 snmpstate=$(mktemp -d)
 SNMP_PERSISTENT_DIR="$snmpstate" MIBS= snmpd -C -c stubs/printer/snmpd.conf -p "$snmpstate/snmpd.pid" -Lf "$snmpstate/snmpd.log"
 
-dotnet test SystemsAndNetworking.slnx
+dotnet build SystemsAndNetworking.slnx
+dotnet test SystemsAndNetworking.slnx --no-build
