@@ -56,7 +56,7 @@ namespace SnmpSharpNet
 
         public void Add(Oid oid)
         {
-            _list.Add(new Vb(oid, new AsnMarker("")));
+            _list.Add(new Vb(oid, new AsnText("")));
         }
 
         internal void Add(Vb vb)

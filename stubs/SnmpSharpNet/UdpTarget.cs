@@ -282,7 +282,7 @@ namespace SnmpSharpNet
             if (tag.TagClass == TagClass.ContextSpecific)
             {
                 reader.ReadNull(tag);
-                return new AsnMarker(tag.TagValue == 0 ? "SNMP No-Such-Object" : tag.TagValue == 1 ? "SNMP No-Such-Instance" : "SNMP End-of-MIB-View");
+                return new AsnText(tag.TagValue == 0 ? "SNMP No-Such-Object" : tag.TagValue == 1 ? "SNMP No-Such-Instance" : "SNMP End-of-MIB-View");
             }
 
             if (tag.TagClass == TagClass.Application)
@@ -299,12 +299,12 @@ namespace SnmpSharpNet
 
                 // Counter32, Gauge32, TimeTicks, Counter64: unsigned
                 byte[] content = reader.ReadIntegerBytes(tag).ToArray();
-                return new AsnNumber(new BigInteger(Enumerable.Reverse(content).Concat(new byte[] { 0 }).ToArray()));
+                return new AsnText(new BigInteger(Enumerable.Reverse(content).Concat(new byte[] { 0 }).ToArray()).ToString());
             }
 
             if (tag.HasSameClassAndValue(Asn1Tag.Integer))
             {
-                return new AsnNumber(reader.ReadInteger());
+                return new AsnText(reader.ReadInteger().ToString());
             }
 
             if (tag.HasSameClassAndValue(Asn1Tag.ObjectIdentifier))
@@ -315,7 +315,7 @@ namespace SnmpSharpNet
             if (tag.HasSameClassAndValue(Asn1Tag.Null))
             {
                 reader.ReadNull();
-                return new AsnMarker("");
+                return new AsnText("");
             }
 
             return new OctetString(reader.ReadOctetString());

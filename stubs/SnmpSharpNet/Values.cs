@@ -1,8 +1,7 @@
-// SnmpSharpNet stand-in: the SNMP value types (OctetString, Oid, IpAddress, numbers, exception values).
+// SnmpSharpNet stand-in: the SNMP value types (OctetString, Oid, IpAddress; numbers, NULL and exception values as text).
 using System;
 using System.Linq;
 using System.Net;
-using System.Numerics;
 using System.Text;
 
 namespace SnmpSharpNet
@@ -102,31 +101,14 @@ namespace SnmpSharpNet
     }
 
     /// <summary>
-    /// INTEGER, Counter32, Gauge32, TimeTicks and Counter64: written in decimal.
+    /// Numbers (INTEGER, Counter32, Gauge32, TimeTicks, Counter64) in decimal, NULL as nothing, and the SNMPv2
+    /// exception values (noSuchObject, noSuchInstance, endOfMibView) as their names.
     /// </summary>
-    internal class AsnNumber : AsnType
-    {
-        readonly BigInteger _value;
-
-        public AsnNumber(BigInteger value)
-        {
-            _value = value;
-        }
-
-        public override string ToString()
-        {
-            return _value.ToString();
-        }
-    }
-
-    /// <summary>
-    /// NULL and the SNMPv2 exception values (noSuchObject, noSuchInstance, endOfMibView).
-    /// </summary>
-    internal class AsnMarker : AsnType
+    internal class AsnText : AsnType
     {
         readonly string _text;
 
-        public AsnMarker(string text)
+        public AsnText(string text)
         {
             _text = text;
         }
