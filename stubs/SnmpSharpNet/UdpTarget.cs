@@ -75,8 +75,8 @@ namespace SnmpSharpNet
         {
             try
             {
-                SnmpV3Packet report = RequestV3(new Pdu(PduType.Get) { RequestId = Ids.Next(1, int.MaxValue / 2) }, new SecureAgentParameters(), param);
-                return param.EngineId.Length > 0 && report != null;
+                RequestV3(new Pdu(PduType.Get) { RequestId = Ids.Next(1, int.MaxValue / 2) }, new SecureAgentParameters(), param);
+                return param.EngineId.Length > 0;
             }
             catch (Exception)
             {
