@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using Npgsql;
@@ -28,6 +29,20 @@ namespace Tests
                 DBID = Env("PGUSER", "selvevia"),
                 DBPwd = Env("PGPASSWORD", "selvevia"),
                 DBCS = Env("PGDATABASE", "selvevia")
+            };
+        }
+
+        // The MS-SQL stand-in (stubs/MsSqlServer) that tests/run.sh starts, or the server MSSQLHOST and MSSQLPORT name
+        static DBUtil MsSql()
+        {
+            return new DBUtil
+            {
+                DBMSType = DBUtil.DBMSTypes.MSSQL,
+                DBAddress = Env("MSSQLHOST", "127.0.0.1"),
+                DBPort = Env("MSSQLPORT", "1433"),
+                DBID = "sa",
+                DBPwd = "selvevia",
+                DBCS = "selvevia"
             };
         }
 
@@ -113,6 +128,42 @@ namespace Tests
             Assert.Empty(db.SelectData(connection, "select * from scan_box_test"));
 
             db.ExecuteNonQuery(connection, "drop table scan_box_test");
+        }
+
+        [Fact]
+        public void RunsCrudOnMsSql()
+        {
+            DBUtil db = MsSql();
+            using SqlConnection connection = new SqlConnection(db.GetDBConnectionStr);
+            connection.Open();
+
+            db.ExecuteNonQuery(connection, "drop table if exists scan_box_test");
+            db.ExecuteNonQuery(connection, "create table scan_box_test(id integer primary key, name text, kind integer)");
+
+            Assert.Equal(1, db.InsertData(connection, new Dictionary<string, object> { { "id", 1 }, { "name", "스캔 상자" }, { "kind", 0 } }, "scan_box_test"));
+            Assert.Equal(1, db.InsertData(connection, new Dictionary<string, object> { { "id", 2 }, { "name", "second" }, { "kind", 0 } }, "scan_box_test"));
+            Assert.Equal(1, db.InsertData(connection, new Dictionary<string, object> { { "id", 3 }, { "name", "third" }, { "kind", 0 } }, "scan_box_test"));
+
+            Assert.Equal(1, db.UpdateData(connection, new Dictionary<string, object> { { "id", 1 }, { "name", "바뀐 상자" } }, "scan_box_test", "id"));
+            Assert.Equal(1, db.UpdateData(connection, new Dictionary<string, object> { { "kind", 7 } }, "scan_box_test", new Dictionary<string, object> { { "id", 2 } }));
+            Assert.Equal(1, db.DeleteData(connection, new Dictionary<string, object> { { "id", 3 } }, "scan_box_test"));
+
+            var rows = db.SelectData(connection, "select id, name, kind from scan_box_test order by id").ToList();
+            Assert.Equal(2, rows.Count);
+            Assert.Equal(1L, rows[0]["id"]);
+            Assert.Equal("바뀐 상자", rows[0]["name"]);
+            Assert.Equal(7L, rows[1]["kind"]);
+        }
+
+        [Fact]
+        public void InsertIntoAMissingMsSqlTableThrows()
+        {
+            DBUtil db = MsSql();
+            using SqlConnection connection = new SqlConnection(db.GetDBConnectionStr);
+            connection.Open();
+
+            SqlException error = Assert.Throws<SqlException>(() => db.InsertData(connection, new Dictionary<string, object> { { "id", 1 } }, "no_such_box"));
+            Assert.Contains("no_such_box", error.Message);
         }
     }
 }
