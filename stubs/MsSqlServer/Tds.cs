@@ -68,17 +68,16 @@ namespace MsSqlServer
         {
             byte[] data = _reply.ToArray();
             byte id = 1;
-            for (int offset = 0; offset < data.Length || offset == 0; offset += PacketSize - 8)
+            int offset = 0;
+            do
             {
                 int length = Math.Min(PacketSize - 8, data.Length - offset);
                 bool last = offset + length == data.Length;
                 _stream.Write(new byte[] { Reply, (byte)(last ? 1 : 0), (byte)((length + 8) >> 8), (byte)(length + 8), 0, 0, id++, 0 }, 0, 8);
                 _stream.Write(data, offset, length);
-                if (last)
-                {
-                    break;
-                }
+                offset += length;
             }
+            while (offset < data.Length);
             _reply.SetLength(0);
         }
 
@@ -255,18 +254,21 @@ namespace MsSqlServer
                     }
                 }
             }
-            _writer.Write(Done);
-            _writer.Write((ushort)(DoneMore | DoneCount));
-            _writer.Write(SelectCommand);
-            _writer.Write((ulong)rows.Count);
+            WriteDone(Done, DoneMore | DoneCount, SelectCommand, rows.Count);
         }
 
+        // The end of the request, with the count of rows changed where SQLite gives one
         public void WriteDone(byte token, int rowCount)
         {
+            WriteDone(token, rowCount < 0 ? 0 : DoneCount, OtherCommand, Math.Max(rowCount, 0));
+        }
+
+        void WriteDone(byte token, int status, ushort command, int rowCount)
+        {
             _writer.Write(token);
-            _writer.Write((ushort)(rowCount < 0 ? 0 : DoneCount));
-            _writer.Write(OtherCommand);
-            _writer.Write((ulong)Math.Max(rowCount, 0));
+            _writer.Write((ushort)status);
+            _writer.Write(command);
+            _writer.Write((ulong)rowCount);
         }
 
         // ERROR (number 50000, severity 16), then the end of the request marked as failed.
@@ -281,10 +283,7 @@ namespace MsSqlServer
             WriteBVarChar("");
             WriteBVarChar("");
             _writer.Write(1);
-            _writer.Write(token);
-            _writer.Write(DoneError);
-            _writer.Write(OtherCommand);
-            _writer.Write(0UL);
+            WriteDone(token, DoneError, OtherCommand, 0);
         }
 
         void WriteBVarChar(string text)
