@@ -5,13 +5,6 @@ using Xunit;
 
 namespace Tests
 {
-    // AES256Chiper keeps its key and modes in static fields: every test that touches it runs in this collection.
-    [CollectionDefinition("AES256Chiper", DisableParallelization = true)]
-    public class AES256ChiperCollection
-    {
-    }
-
-    [Collection("AES256Chiper")]
     public class AES256ChiperTests
     {
         const string LongText = "스캔함 secret 42 — a text of several AES blocks: 94 bytes in UTF-8, not a multiple of 16.";
@@ -65,6 +58,17 @@ namespace Tests
 
             Assert.NotEqual(zeroIV, fixedIV);
             Assert.Equal(LongText, Chiper("0123456789abcdef", false, true).DecryptStringAES256Base64(fixedIV));
+        }
+
+        [Fact]
+        public void EachChiperKeepsItsOwnKeyAndModes()
+        {
+            AES256Chiper first = Chiper("my-pass", true, false);
+            AES256Chiper second = Chiper("0123456789abcdef", false, true);
+
+            string cipher = first.EncryptStringAES256Base64(LongText);
+            Assert.NotEqual(cipher, second.EncryptStringAES256Base64(LongText));
+            Assert.Equal(LongText, Chiper("my-pass", true, false).DecryptStringAES256Base64(cipher));
         }
 
         [Fact]

@@ -10,8 +10,6 @@ using Xunit;
 
 namespace Tests
 {
-    // GetCommonDBProperties sets AES256Chiper's static modes, so it shares that collection.
-    [Collection("AES256Chiper")]
     public class DBUtilTests
     {
         static string Env(string name, string fallback)
@@ -97,6 +95,13 @@ namespace Tests
             Assert.Equal("scan", db.DBCS);
             Assert.Equal("admin", db.DBID);
             Assert.Equal("pass=word", db.DBPwd);
+
+            // The usual spelling of the name, upper-cased, names PostgreSQL too
+            File.WriteAllLines(path, new[] { "dbType=PostgreSQL" });
+            DBUtil named = new DBUtil();
+            named.GetCommonDBProperties(path);
+            File.Delete(path);
+            Assert.Equal(DBUtil.DBMSTypes.POSTGRE, named.DBMSType);
 
             Exception error = Assert.Throws<Exception>(() => new DBUtil().GetCommonDBProperties(path));
             Assert.Equal("공통 프로퍼티 정보가 잘못되었습니다", error.Message);

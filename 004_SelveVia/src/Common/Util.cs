@@ -49,7 +49,7 @@ namespace SelveVia.Common
         private const uint TOKEN_QUERY = 0x0008;
         private const uint SE_PRIVILEGE_ENABLED = 0x0002;
 
-        [StructLayout(LayoutKind.Sequential)]
+        [StructLayout(LayoutKind.Sequential, Pack = 4)]
         private struct TOKEN_PRIVILEGES
         {
             public uint PrivilegeCount;

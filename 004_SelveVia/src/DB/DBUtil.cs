@@ -207,7 +207,7 @@ namespace SelveVia.DB
                                     case "MSSQL":
                                         DBMSType = DBMSTypes.MSSQL;
                                         break;
-                                    case "POSTRESQL":
+                                    case "POSTGRESQL":
                                     case "POSTGRE-SQL":
                                         DBMSType = DBMSTypes.POSTGRE;
                                         break;

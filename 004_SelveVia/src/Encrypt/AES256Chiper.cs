@@ -11,7 +11,7 @@ namespace SelveVia.Encrypt
     /// </summary>
     public class AES256Chiper
     {
-        private static string _PasswordKey = string.Empty;
+        private string _PasswordKey = string.Empty;
 
         /// <summary>
         /// 주어진 문자열로 대칭키를 생성한다. 
@@ -41,7 +41,7 @@ namespace SelveVia.Encrypt
             set { _usePasswordDeriveBytes = value; }
         }
 
-        private static bool _usePasswordDeriveBytes = true;
+        private bool _usePasswordDeriveBytes = true;
 
         /// <summary>
         /// <para>PasswordDeriveBytes 방식이 아닐 경우에, 고정 IV 사용 여부를 결정한다.</para> 
@@ -53,7 +53,7 @@ namespace SelveVia.Encrypt
             set { _useCylarelIV = value; }
         }
 
-        private static bool _useCylarelIV = false;
+        private bool _useCylarelIV = false;
 
         /// <summary>
         /// AES256 방식으로 인코딩 처리를 한다.
