@@ -20,6 +20,8 @@ namespace Tests
     {
         const string Printer = "127.0.0.1";
         const string NoAgent = "127.0.0.2";
+        // The second stand-in printer (stubs/printer/snmpd-second.conf)
+        const string Second = "127.0.0.3";
         const string Name = "StandIn LaserJet 4000";
         const string Level = "1.3.6.1.2.1.43.11.1.1.9.1.";
         const string Max = "1.3.6.1.2.1.43.11.1.1.8.1.";
@@ -116,6 +118,28 @@ namespace Tests
 
             Structuctures.TonerInfoStruct toner = manager.GetTonerInfoStruct(Printer);
             Assert.Equal(new[] { 80, 50, 25, 10 }, new[] { toner.tonerBlack, toner.tonerCyan, toner.tonerMagenta, toner.tonerYellow });
+        }
+
+        [Fact]
+        public void ReadsAPrinterWithNoMaximumCapacityAndOddAlertTexts()
+        {
+            S_SNMP snmp = new S_SNMP(Second);
+            // Only the hex pairs of the UTF-8 bytes are decoded: the empty entry, the digits and the line break stay text
+            Assert.Equal("\n40000\nab\ncd\n토너 부족", snmp.SnmpWalkForAlertMsg(snmp.PrinterAlertDescriptionOid));
+
+            // A model whose black toner OID names the colorant reads that supply's level and maximum (0: the level stands)
+            using SQLiteConnection connection = new SQLiteConnection("Data Source=" + AppContext.BaseDirectory + "OidMap.db");
+            connection.Open();
+            new SQLiteCommand("INSERT INTO model_info VALUES (200, 'StandIn Second', 'StandIn Second', 'TONER_TEST');" +
+                "INSERT INTO oid_map (model_type, model_name, toner_black) VALUES ('TONER_TEST', 'StandIn Second', '1.3.6.1.2.1.43.12.1.1.4.1.1')", connection).ExecuteNonQuery();
+            try
+            {
+                Assert.Equal(40, new SnmpManager().GetTonerInfoStruct(Second).tonerBlack);
+            }
+            finally
+            {
+                new SQLiteCommand("DELETE FROM oid_map WHERE model_type = 'TONER_TEST'; DELETE FROM model_info WHERE model_id = 200", connection).ExecuteNonQuery();
+            }
         }
 
         [Fact]

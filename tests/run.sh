@@ -29,6 +29,10 @@ done
 # The stand-in printer: snmpd with stubs/printer/snmpd.conf on udp 127.0.0.1:161, its state in a new folder
 snmpstate=$(mktemp -d)
 SNMP_PERSISTENT_DIR="$snmpstate" MIBS= snmpd -C -c stubs/printer/snmpd.conf -p "$standins/snmpd.pid" -Lf "$snmpstate/snmpd.log"
+# and a second one on udp 127.0.0.3:161 with odd supplies and alert texts
+mkdir "$snmpstate/second"
+SNMP_PERSISTENT_DIR="$snmpstate/second" MIBS= snmpd -C -c stubs/printer/snmpd-second.conf -I -smux -p "$standins/snmpd-second.pid" \
+    -Lf "$snmpstate/snmpd-second.log"
 
 dotnet build SystemsAndNetworking.slnx
 

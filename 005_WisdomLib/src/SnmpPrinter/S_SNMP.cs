@@ -146,9 +146,7 @@ namespace SnmpPrinter
             snmpV3PrivacyProtocols = "";
 
             string fileName = System.AppDomain.CurrentDomain.BaseDirectory + @"passAgent.xml";
-            FileStream fs;
-
-            fs = new FileStream(fileName, FileMode.Open);
+            using FileStream fs = new FileStream(fileName, FileMode.Open);
 
             Encoding encode = Encoding.Default;
 
@@ -900,7 +898,7 @@ namespace SnmpPrinter
                             // Check that retrieved Oid is "child" of the root OID
                             if (rootOid.IsRootOf(v.Oid))
                             {
-                                rtnValue.Add(v.Value.ToString().ToLower(), v.Oid.ToString());
+                                rtnValue.TryAdd(v.Value.ToString().ToLower(), v.Oid.ToString());
                                 lastOid = v.Oid;
                             }
                             else
@@ -915,6 +913,7 @@ namespace SnmpPrinter
                 else
                 {
                     Console.WriteLine("No response received from SNMP agent.");
+                    lastOid = null;
                 }
             }
             target.Close();
@@ -1019,7 +1018,7 @@ namespace SnmpPrinter
                             // Check that retrieved Oid is "child" of the root OID
                             if (rootOid.IsRootOf(v.Oid))
                             {
-                                rtnValue.Add(v.Value.ToString().ToLower(), v.Oid.ToString());
+                                rtnValue.TryAdd(v.Value.ToString().ToLower(), v.Oid.ToString());
                                 lastOid = v.Oid;
                             }
                             else
@@ -1034,6 +1033,7 @@ namespace SnmpPrinter
                 else
                 {
                     Console.WriteLine("No response received from SNMP agent.");
+                    lastOid = null;
                 }
             }
 
@@ -1114,7 +1114,7 @@ namespace SnmpPrinter
                                 }
 
                                 // Hex decode    
-                                if (IsHex(v.Value.ToString().Replace(' ', '0')))
+                                if (v.Value.ToString().Split(' ').All(s => s.Length == 2 && IsHex(s)))
                                 {
                                     string[] hexValuesSplit = v.Value.ToString().Split(' ');
                                     byte[] buff;
@@ -1140,6 +1140,7 @@ namespace SnmpPrinter
                 else
                 {
                     Console.WriteLine("No response received from SNMP agent.");
+                    lastOid = null;
                 }
             }
 
@@ -1257,7 +1258,7 @@ namespace SnmpPrinter
                                 }
 
                                 // Hex decode    
-                                if (IsHex(v.Value.ToString().Replace(' ', '0')))
+                                if (v.Value.ToString().Split(' ').All(s => s.Length == 2 && IsHex(s)))
                                 {
                                     string[] hexValuesSplit = v.Value.ToString().Split(' ');
                                     byte[] buff;
@@ -1283,6 +1284,7 @@ namespace SnmpPrinter
                 else
                 {
                     Console.WriteLine("No response received from SNMP agent.");
+                    lastOid = null;
                 }
             }
 

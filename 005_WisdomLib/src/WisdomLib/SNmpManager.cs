@@ -338,7 +338,7 @@ namespace WisdomLib
                     {
                         function = FUNC_PRINTER | FUNC_SCANNER | FUNC_COPY;
                         string nValue = snmp.GetSNMPValue;
-                        if (nValue.IndexOf("Fax Card") > 0)
+                        if (nValue.IndexOf("Fax Card") >= 0)
                         {
                             function |= FUNC_FAX;
                         }
@@ -786,6 +786,11 @@ namespace WisdomLib
             if (snmp.CallSnmpOid(msgMaxOid))
             {
                 maxCapacity = stringUtil.stringToInt32(snmp.GetSNMPValue);
+            }
+
+            if (maxCapacity == 0)
+            {//0 means the printer gives no maximum: the level stands as a percentage, as when it cannot be read.
+                return curCapacity;
             }
 
             return curCapacity * 100 / maxCapacity;
