@@ -94,7 +94,7 @@ namespace MyScanForDesktop
                 this.Height = 275;
                 ScanBoxGuide.Visibility = Visibility.Collapsed;
                 DeleteBoxGuide.Visibility = Visibility.Collapsed;
-                Button_Cancel.Visibility = Visibility.Collapsed;
+                Button_Cancel.Visibility = alertWindowStyle == AlertWindowStyle.YESNO ? Visibility.Visible : Visibility.Collapsed;
             }
             _AlertWindowStyle = alertWindowStyle;
             return base.ShowDialog();

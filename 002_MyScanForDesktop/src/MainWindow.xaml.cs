@@ -38,6 +38,8 @@ namespace MyScanForDesktop
         {
             while (isWork)
             {
+                NamedPipeHandler.Controller.Reset();
+
                 while (NamedPipeHandler.ReceiveQueue.Count != 0)
                 {
                     lock (NamedPipeHandler.ReceiveQueue)
@@ -70,13 +72,12 @@ namespace MyScanForDesktop
                             }                            
                             GC.Collect();
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            NLog.handler.nlogger.Debug("파이프 메세지 처리 실패: " + ex.Message);
                         }
                     }
                 }
-
-                NamedPipeHandler.Controller.Reset();
 
                 NamedPipeHandler.Controller.WaitOne(-1);
             }

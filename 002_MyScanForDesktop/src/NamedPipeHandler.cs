@@ -118,8 +118,11 @@ namespace MyScanForDesktop
                     {
                         var pipeMessageOccured = JsonMessageParser(Name, out jsonParseResult);
                         pipeMessage = ResultMessage(jsonParseResult, "");
-                        ReceiveQueue.Enqueue(pipeMessageOccured);
-                        Wake();
+                        if (jsonParseResult)
+                        {
+                            ReceiveQueue.Enqueue(pipeMessageOccured);
+                            Wake();
+                        }
                         if (_pipeServer.IsConnected)
                         {
                             byte[] bufferToWrite = Encoding.UTF8.GetBytes(pipeMessage);
@@ -130,6 +133,11 @@ namespace MyScanForDesktop
                 catch (Exception ex)
                 {
                     pipeMessage = ResultMessage(false, ex.Message.ToString());
+                    if (_pipeServer.IsConnected)
+                    {
+                        byte[] bufferToWrite = Encoding.UTF8.GetBytes(pipeMessage);
+                        _pipeServer.Write(bufferToWrite, 0, bufferToWrite.Length);
+                    }
                 }
                 _pipeServer.Close();
                 _pipeServer = null;
@@ -139,6 +147,11 @@ namespace MyScanForDesktop
             }
             catch
             {
+                if (_pipeServer == null)
+                {
+                    return;
+                }
+
                 _pipeServer.Close();
                 _pipeServer = null;
                 _pipeServer = new NamedPipeServerStream(_pipeName, PipeDirection.InOut, 1, PipeTransmissionMode.Message, PipeOptions.Asynchronous, 4028000, 4028000, pipeSecurity);
