@@ -423,7 +423,7 @@ namespace WisdomLib
             SnmpPrinter.S_SNMP snmp = new SnmpPrinter.S_SNMP(ipAddress);
             Structuctures.BasicInfoStruct basic = new Structuctures.BasicInfoStruct();
             // Get the basic information
-            basic = GetBasicInfoStruct(ipAddress, (ValueType)oid);
+            basic = GetBasicInfoStruct(ipAddress, oid);
 
             // Initialize status structure for net result
             Structuctures.StatusInfoStruct statusInfo = new Structuctures.StatusInfoStruct(basic.ipAddress, oid.modelName, oid.manufacturer, basic.macAddress, basic.serialNumber, basic.isColor, basic.function, basic.printStatus, basic.totalCounter);
@@ -563,7 +563,7 @@ namespace WisdomLib
             SnmpPrinter.S_SNMP snmp = new SnmpPrinter.S_SNMP(ipAddress);
             Structuctures.BasicInfoStruct basic = new Structuctures.BasicInfoStruct();
             // Get the basic information
-            basic = GetBasicInfoStruct(ipAddress, (ValueType)oid);
+            basic = GetBasicInfoStruct(ipAddress, oid);
 
             // Initialize counter structure for net result
             Structuctures.CounterInfoStruct counter = new Structuctures.CounterInfoStruct(basic.ipAddress, oid.modelName, oid.manufacturer, basic.macAddress, basic.serialNumber, basic.isColor, basic.function, basic.printStatus, basic.totalCounter);
@@ -683,7 +683,7 @@ namespace WisdomLib
             SnmpPrinter.S_SNMP snmp = new SnmpPrinter.S_SNMP(ipAddress);
             Structuctures.BasicInfoStruct basic = new Structuctures.BasicInfoStruct();
             // Get the basic information
-            basic = GetBasicInfoStruct(ipAddress, (ValueType)oid);
+            basic = GetBasicInfoStruct(ipAddress, oid);
 
             // Initialize toner structure for net result
             Structuctures.TonerInfoStruct toner = new Structuctures.TonerInfoStruct(basic.ipAddress, oid.modelName, oid.manufacturer, basic.macAddress, basic.serialNumber, basic.isColor, basic.function, basic.printStatus, basic.totalCounter);
@@ -838,9 +838,6 @@ namespace WisdomLib
 
             if (snmp.CallSnmpOid(snmp.HrPrintDetectedErrorStateOid))
             {
-
-                StringUtil stringUtil = new StringUtil();
-            
                 string[] nData = { "0", "0" };
                 string octetValue = snmp.GetSNMPValue;
 
