@@ -8,11 +8,10 @@ namespace SnmpPrinter
         {
             S_SNMP lsnmp = new S_SNMP(args.Length > 0 ? args[0] : "10.17.1.186");
 
-            	//sysNameOid = 1.3.6.1.2.1.1.5.0
+            //SysnameOid = 1.3.6.1.2.1.25.3.2.1.3.1 (hrDeviceDescr.1)
             if (lsnmp.CallSnmpOid(lsnmp.SysnameOid))
             {
-                string tmpSysName = lsnmp.GetSNMPValue;
-                Console.WriteLine(tmpSysName);
+                Console.WriteLine(lsnmp.GetSNMPValue);
             }
 
         }
