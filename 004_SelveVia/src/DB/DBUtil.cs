@@ -219,14 +219,14 @@ namespace SelveVia.DB
                                 int assignIPCount = 0;
                                 foreach (var item in paserline)
                                 {
-                                    string comment = item;
+                                    string part = item;
                                     if (assignIPCount > 0)
                                     {
                                         if (item.Length.Equals(0))
                                         {
-                                            comment = ASSIGNSYMBOL;
+                                            part = ASSIGNSYMBOL;
                                         }
-                                        dbIP += comment;
+                                        dbIP += part;
                                     }
                                     assignIPCount++;
                                 }
@@ -238,14 +238,14 @@ namespace SelveVia.DB
                                 int assignPortCount = 0;
                                 foreach (var item in paserline)
                                 {
-                                    string comment = item;
+                                    string part = item;
                                     if (assignPortCount > 0)
                                     {
                                         if (item.Length.Equals(0))
                                         {
-                                            comment = ASSIGNSYMBOL;
+                                            part = ASSIGNSYMBOL;
                                         }
-                                        dbPort += comment;
+                                        dbPort += part;
                                     }
                                     assignPortCount++;
                                 }
@@ -257,14 +257,14 @@ namespace SelveVia.DB
                                 int assignNameCount = 0;
                                 foreach (var item in paserline)
                                 {
-                                    string comment = item;
+                                    string part = item;
                                     if (assignNameCount > 0)
                                     {
                                         if (item.Length.Equals(0))
                                         {
-                                            comment = ASSIGNSYMBOL;
+                                            part = ASSIGNSYMBOL;
                                         }
-                                        dbName += comment;
+                                        dbName += part;
                                     }
                                     assignNameCount++;
                                 }
@@ -276,14 +276,14 @@ namespace SelveVia.DB
                                 int assignAdminIDCount = 0;
                                 foreach (var item in paserline)
                                 {
-                                    string comment = item;
+                                    string part = item;
                                     if (assignAdminIDCount > 0)
                                     {
                                         if (item.Length.Equals(0))
                                         {
-                                            comment = ASSIGNSYMBOL;
+                                            part = ASSIGNSYMBOL;
                                         }
-                                        adminID += comment;
+                                        adminID += part;
                                     }
                                     assignAdminIDCount++;
                                 }
@@ -295,14 +295,14 @@ namespace SelveVia.DB
                                 int assignAdminPWCount = 0;
                                 foreach (var item in paserline)
                                 {
-                                    string comment = item;
+                                    string part = item;
                                     if (assignAdminPWCount > 0)
                                     {
                                         if (item.Length.Equals(0))
                                         {
-                                            comment = ASSIGNSYMBOL;
+                                            part = ASSIGNSYMBOL;
                                         }
-                                        adminPW += comment;
+                                        adminPW += part;
                                     }
                                     assignAdminPWCount++;
                                 }
@@ -346,9 +346,9 @@ namespace SelveVia.DB
 
         public int InsertData(SqlConnection sqlConnection, Dictionary<string, Object> dataInfo, string tableName)
         {
-            string insertQeury = Make_Insert_Query(new List<string>(dataInfo.Keys), tableName);
+            string insertQuery = Make_Insert_Query(new List<string>(dataInfo.Keys), tableName);
             SqlCommand sqlCommand = sqlConnection.CreateCommand();
-            sqlCommand.CommandText = insertQeury;
+            sqlCommand.CommandText = insertQuery;
 
             foreach(var item in dataInfo)
             {
@@ -362,9 +362,9 @@ namespace SelveVia.DB
         {
             if (dataInfo == null)
                 dataInfo = new Dictionary<string, object>();
-            string insertQeury = Make_Delete_Query(new List<string>(dataInfo.Keys), tableName);
+            string deleteQuery = Make_Delete_Query(new List<string>(dataInfo.Keys), tableName);
             SqlCommand sqlCommand = sqlConnection.CreateCommand();
-            sqlCommand.CommandText = insertQeury;
+            sqlCommand.CommandText = deleteQuery;
 
             foreach (var item in dataInfo)
             {
@@ -376,9 +376,9 @@ namespace SelveVia.DB
 
         public int UpdateData(SqlConnection sqlConnection, Dictionary<string, Object> dataInfo, string tableName, string whereString)
         {
-            string insertQeury = Make_Update_Query(new List<string>(dataInfo.Keys), tableName, whereString);
+            string updateQuery = Make_Update_Query(new List<string>(dataInfo.Keys), tableName, whereString);
             SqlCommand sqlCommand = sqlConnection.CreateCommand();
-            sqlCommand.CommandText = insertQeury;
+            sqlCommand.CommandText = updateQuery;
 
             foreach (var item in dataInfo)
             {
@@ -390,9 +390,9 @@ namespace SelveVia.DB
 
         public int UpdateData(SqlConnection sqlConnection, Dictionary<string, Object> dataInfo, string tableName, Dictionary<string, Object> whereColumns)
         {
-            string insertQeury = Make_Update_Query(new List<string>(dataInfo.Keys), tableName , new List<string>(whereColumns.Keys));
+            string updateQuery = Make_Update_Query(new List<string>(dataInfo.Keys), tableName , new List<string>(whereColumns.Keys));
             SqlCommand sqlCommand = sqlConnection.CreateCommand();
-            sqlCommand.CommandText = insertQeury;
+            sqlCommand.CommandText = updateQuery;
 
             foreach (var item in dataInfo)
             {
@@ -415,7 +415,7 @@ namespace SelveVia.DB
             return sqlCommand.ExecuteNonQuery();
         }
 
-        #region Posqutre
+        #region PostgreSQL
 
         //PostgreDB 사용
         //db Select문 날려서 받은 Data 셋을 객체에 담음
@@ -449,9 +449,9 @@ namespace SelveVia.DB
         //Insert문 날림
         public int InsertData(NpgsqlConnection pgConnection, Dictionary<string, Object> dataInfo, string tableName)
         {
-            string insertQeury = Make_Insert_Query(new List<string>(dataInfo.Keys), tableName);
+            string insertQuery = Make_Insert_Query(new List<string>(dataInfo.Keys), tableName);
             NpgsqlCommand sqlCommand = pgConnection.CreateCommand();
-            sqlCommand.CommandText = insertQeury;
+            sqlCommand.CommandText = insertQuery;
 
             foreach (var item in dataInfo)
             {
@@ -467,9 +467,9 @@ namespace SelveVia.DB
         {
             if (dataInfo == null)
                 dataInfo = new Dictionary<string, object>();
-            string insertQeury = Make_Delete_Query(new List<string>(dataInfo.Keys), tableName);
+            string deleteQuery = Make_Delete_Query(new List<string>(dataInfo.Keys), tableName);
             NpgsqlCommand sqlCommand = pgConnection.CreateCommand();
-            sqlCommand.CommandText = insertQeury;
+            sqlCommand.CommandText = deleteQuery;
 
             foreach (var item in dataInfo)
             {
@@ -483,9 +483,9 @@ namespace SelveVia.DB
         //update문 날림
         public int UpdateData(NpgsqlConnection pgConnection, Dictionary<string, Object> dataInfo, string tableName, string whereString)
         {
-            string insertQeury = Make_Update_Query(new List<string>(dataInfo.Keys), tableName, whereString);
+            string updateQuery = Make_Update_Query(new List<string>(dataInfo.Keys), tableName, whereString);
             NpgsqlCommand sqlCommand = pgConnection.CreateCommand();
-            sqlCommand.CommandText = insertQeury;
+            sqlCommand.CommandText = updateQuery;
 
             foreach (var item in dataInfo)
             {
@@ -499,9 +499,9 @@ namespace SelveVia.DB
         //update문 날림
         public int UpdateData(NpgsqlConnection pgConnection, Dictionary<string, Object> dataInfo, string tableName, Dictionary<string, Object> whereColumns)
         {
-            string insertQeury = Make_Update_Query(new List<string>(dataInfo.Keys), tableName, new List<string>(whereColumns.Keys));
+            string updateQuery = Make_Update_Query(new List<string>(dataInfo.Keys), tableName, new List<string>(whereColumns.Keys));
             NpgsqlCommand sqlCommand = pgConnection.CreateCommand();
-            sqlCommand.CommandText = insertQeury;
+            sqlCommand.CommandText = updateQuery;
 
             foreach (var item in dataInfo)
             {
