@@ -62,22 +62,22 @@ namespace MyScanForDesktop
             {
                 _pipeServer.EndWaitForConnection(iar);
 
-                int nWaitTime = 1024;
-                byte[] dataBuffer = new byte[nWaitTime];
+                int bufferSize = 1024;
+                byte[] dataBuffer = new byte[bufferSize];
 
                 Util.ByteAppend<byte> buffer = new Util.ByteAppend<byte>();
 
                 try
                 {
-                    dataBuffer = new byte[nWaitTime];
-                    int count = _pipeServer.Read(dataBuffer, 0, nWaitTime);
+                    dataBuffer = new byte[bufferSize];
+                    int count = _pipeServer.Read(dataBuffer, 0, bufferSize);
 
                     buffer.Add(dataBuffer);
 
                     while (!_pipeServer.IsMessageComplete)
                     {
-                        dataBuffer = new byte[nWaitTime];
-                        count = _pipeServer.Read(dataBuffer, 0, nWaitTime);
+                        dataBuffer = new byte[bufferSize];
+                        count = _pipeServer.Read(dataBuffer, 0, bufferSize);
                         buffer.Add(dataBuffer);
                     }
                 }
@@ -88,9 +88,9 @@ namespace MyScanForDesktop
 
                 try
                 {
-                    string Name = Encoding.UTF8.GetString(buffer.ToArray(), 0, buffer.ToArray().Length);
-                    Name = Name.Trim('\0');
-                    if (Name.Equals("IPSCHKC"))
+                    string received = Encoding.UTF8.GetString(buffer.ToArray(), 0, buffer.ToArray().Length);
+                    received = received.Trim('\0');
+                    if (received.Equals("IPSCHKC"))
                     {
                         if (_pipeServer.IsConnected)
                         {
@@ -116,7 +116,7 @@ namespace MyScanForDesktop
                     }
                     else
                     {
-                        var pipeMessageOccured = JsonMessageParser(Name, out jsonParseResult);
+                        var pipeMessageOccured = JsonMessageParser(received, out jsonParseResult);
                         pipeMessage = ResultMessage(jsonParseResult, "");
                         if (jsonParseResult)
                         {
