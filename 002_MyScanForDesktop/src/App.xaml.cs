@@ -69,8 +69,7 @@ namespace MyScanForDesktop
 
             AssureDirectory(Util.BaseDirectory() + "ExceptionLogs");
             var filePath = string.Format(Util.BaseDirectory() + @"ExceptionLogs\{0:D4}_{1:D2}_{2:D2}_{3:D2}_{4:D2}_{5:D2}_{6:D3}_{7}.txt", Today.Year, Today.Month, Today.Day, Today.Hour, Today.Minute, Today.Second, Today.Millisecond, ex.GetType().ToString());
-            var DumpFilePath = string.Format(Util.BaseDirectory() + @"ExceptionLogs\{0:D4}_{1:D2}_{2:D2}_{3:D2}_{4:D2}_{5:D2}_{6:D3}_{7}.dmp", Today.Year, Today.Month, Today.Day, Today.Hour, Today.Minute, Today.Second, Today.Millisecond, ex.GetType().ToString());
-            ExceptionMessageWrtieToFile(ex, filePath);
+            ExceptionMessageWriteToFile(ex, filePath);
 
             Process.Start(Util.BaseDirectory() + @"BelteRo.exe");
 
@@ -79,7 +78,7 @@ namespace MyScanForDesktop
             e.Handled = false;
         }
 
-        private void ExceptionMessageWrtieToFile(Exception ex, string filePath)
+        private void ExceptionMessageWriteToFile(Exception ex, string filePath)
         {
             StringBuilder sb = new StringBuilder();
             sb.AppendFormat("Module : {0}{1}", ex.Source, Environment.NewLine);
