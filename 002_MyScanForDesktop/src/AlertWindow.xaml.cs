@@ -38,7 +38,7 @@ namespace MyScanForDesktop
 
         public AlertWindowResult alertWindowResult { get; private set; }
         [System.ComponentModel.DefaultValueAttribute(13)]
-        public int ContenteSize { get; set; }
+        public int ContentSize { get; set; }
         public string content { get; set; }
         AlertWindowStyle _AlertWindowStyle { get; set; }
         public AlertWindow(Window CallOwner)
@@ -49,7 +49,7 @@ namespace MyScanForDesktop
 
         private void MetroWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            Label_Content.FontSize = ContenteSize;
+            Label_Content.FontSize = ContentSize;
             Label_Content.Content = content;
 
             alertWindowResult = AlertWindowResult.NO;
@@ -60,9 +60,9 @@ namespace MyScanForDesktop
         {
             this.content = content;
 
-            if (ContenteSize.Equals(0))
+            if (ContentSize.Equals(0))
             {
-                ContenteSize = 16;
+                ContentSize = 16;
             }
             this.Owner = callOwner;
             if (this.content == "스캔함이 생성되었습니다.")
@@ -102,7 +102,7 @@ namespace MyScanForDesktop
         public bool? ShowDialog(string content, int contentSize, AlertWindowStyle alertWindowStyle = AlertWindowStyle.OK)
         {
             this.content = content;
-            ContenteSize = contentSize;
+            ContentSize = contentSize;
             this.Owner = callOwner;
             _AlertWindowStyle = alertWindowStyle;
             return base.ShowDialog();

@@ -26,7 +26,7 @@ namespace MyScanForDesktop
     /// </summary>
     public partial class MainWindow : MetroWindow
     {
-        BackgroundWorker NamePipeMessageWorker = new BackgroundWorker();
+        BackgroundWorker NamedPipeMessageWorker = new BackgroundWorker();
         bool isWork = false;
 
         public MainWindow()
@@ -34,7 +34,7 @@ namespace MyScanForDesktop
             InitializeComponent();
         }
 
-        private void NamePipeMessageWorker_DoWork(object sender, DoWorkEventArgs e)
+        private void NamedPipeMessageWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             while (isWork)
             {
@@ -129,8 +129,8 @@ namespace MyScanForDesktop
 
             #region NamePipe 메세지 대기 스레드 시작
             isWork = true;
-            NamePipeMessageWorker.DoWork += NamePipeMessageWorker_DoWork;
-            NamePipeMessageWorker.RunWorkerAsync();
+            NamedPipeMessageWorker.DoWork += NamedPipeMessageWorker_DoWork;
+            NamedPipeMessageWorker.RunWorkerAsync();
             NamedPipeHandler.IsLoggedIn = true;
             NamedPipeHandler.NamedPipeInit($"MyScanForDesktopPipe{System.Diagnostics.Process.GetCurrentProcess().SessionId}"); // 지정자로 네임드파이프를 시작한다.
             #endregion
